@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "BallSet", menuName = "BallSet", order = 1)]
+public class BallSet : ItemShop
+{
+
+    public GameObject prefab;
+}
