@@ -8,8 +8,8 @@ public class GameFieldHelper : Singleton<GameFieldHelper> {
 
 
     /// <summary>
-    /// Shoelace formula over the closed polygon on x/y only; positive for counter-clockwise order.
-    /// Example: square (0,0),(1,0),(1,1),(0,1) gives 1.
+    /// Shoelace formula over the closed polygon on x/y only; positive for clockwise order, as the
+    /// field's outline runs. Example: square (0,0),(0,1),(1,1),(1,0) gives 1.
     /// </summary>
     public float CalcArea(List<Vector3> verts) {
         if (verts.Count == 0) return 0;

@@ -27,3 +27,30 @@ public class Purchasable
 public class PurchaseEvent : UnityEngine.Events.UnityEvent<Purchasable>
 {
 }
+
+/// <summary>
+/// Asks the store for a product and, once it is paid, invokes that product's onSuccesfulPurchase.
+/// </summary>
+public class Purchaser : SingletonMono<Purchaser>
+{
+    public Purchasable[] purchaseItems;
+
+    public void BuyConsumable(string productId)
+    {
+        Buy(productId);
+    }
+
+    public void BuyNonConsumable(string productId)
+    {
+        Buy(productId);
+    }
+
+    void Buy(string productId)
+    {
+        foreach (var item in purchaseItems) {
+            if (item.generalProductID == productId && Store.Purchase(productId)) {
+                item.onSuccesfulPurchase.Invoke(item);
+            }
+        }
+    }
+}
