@@ -12,8 +12,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    static MNPopup _popupShown;
-
     public static void Main()
     {
         Scenes.Start();
@@ -90,10 +88,6 @@ public static class Program
                 Console.WriteLine("slicer: " + s.gameObject.name + " at " + (Vector2)s.transform.position + ", directions " + string.Join(" ", s.directions)
                     + (s.isRotateAllowed ? ", may rotate" : ", fixed"));
             }
-        }
-        if (MNPopup.last != _popupShown) {
-            _popupShown = MNPopup.last;
-            Console.WriteLine("popup: " + _popupShown.title + ": " + _popupShown.message);
         }
     }
 }

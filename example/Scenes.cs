@@ -195,7 +195,8 @@ public static class Scenes
         Set(spawner, "_slicersTutor", _tutorSlicers);
 
         var ui = new GameObject("UI").AddComponent<UIController>();
-        GameObject game = Panel("PanelGame", true), completed = Panel("PanelCompleted", false), lost = Panel("PanelLost", false), tryAgain = Panel("ButtonAdsToTryAgain", false);
+        GameObject game = Panel("PanelGame", true), completed = Panel("PanelCompleted", false), lost = Panel("PanelLost", false), tryAgain = new GameObject("ButtonAdsToTryAgain");
+        tryAgain.SetActive(false);
         Set(ui, "_panelGame", game);
         Set(ui, "_panelCompleted", completed);
         Set(ui, "_panelLost", lost);
@@ -210,7 +211,8 @@ public static class Scenes
         AddButton("Play", () => completed.activeSelf, ui.Play);
         AddButton("Reload", () => completed.activeSelf || lost.activeSelf, ui.Reload);
         AddButton("Menu", () => true, ui.Menu);
-        AddButton("TryAgain", () => tryAgain.activeSelf, ui.TryAgain);
+        // The retry button sits on the lost panel.
+        AddButton("TryAgain", () => lost.activeSelf && tryAgain.activeSelf, ui.TryAgain);
 
         new GameObject("Input").AddComponent<InputController>();
     }
