@@ -39,8 +39,9 @@ public class Draw2D : MonoBehaviour
         while (left.Count > 2 && tries++ < 2 * left.Count) {
             int a = left[(i + left.Count - 1) % left.Count], b = left[i % left.Count], c = left[(i + 1) % left.Count];
             float cross = Cross(vertices[a], vertices[b], vertices[c]);
-            if (Mathf.Abs(cross) < 1e-6f || (cross * turn < 0 && !left.Any(p => p != a && p != b && p != c && Inside(vertices[p], vertices[a], vertices[b], vertices[c])))) {
-                if (Mathf.Abs(cross) >= 1e-6f) triangles.AddRange(new[] { a, b, c });
+            bool isFlat = Mathf.Abs(cross) < 1e-6f;
+            if (isFlat || (cross * turn < 0 && !left.Any(p => p != a && p != b && p != c && Inside(vertices[p], vertices[a], vertices[b], vertices[c])))) {
+                if (!isFlat) triangles.AddRange(new[] { a, b, c });
                 left.Remove(b);
                 tries = 0;
             } else {

@@ -21,7 +21,7 @@ public class FlowTests
     public void CompletingALevelBanksItsStarsAndOpensTheNext()
     {
         Game.PlayLevel(0);
-        foreach (var star in Object.FindObjectsOfType<CircleCollider2D>().Where(c => c.CompareTag("Star"))) {
+        foreach (var star in Game.Stars()) {
             star.transform.position = new Vector3(0, 3);
         }
         Game.Slice(0.5f, 1f, 1, 0, -1, 0);
@@ -48,7 +48,7 @@ public class FlowTests
         Game.Run("wait 3", "press Reload");
         Assert.Equal(1, game.levelCurrent);
         Assert.Equal(2, game.levelOpened);
-        Assert.DoesNotContain(Object.FindObjectsOfType<CircleCollider2D>(), c => c.CompareTag("Star"));
+        Assert.Empty(Game.Stars());
     }
 
     [Fact]

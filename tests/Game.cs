@@ -78,6 +78,14 @@ public static class Game
         Run("down 0 -5.5", "move " + x + " " + y, "up " + x + " " + y);
     }
 
+    /// <summary>
+    /// The stars still on the field.
+    /// </summary>
+    public static GameObject[] Stars()
+    {
+        return Object.FindObjectsOfType<CircleCollider2D>().Where(c => c.CompareTag("Star")).Select(c => c.gameObject).ToArray();
+    }
+
     public static float FieldArea()
     {
         return Singleton<GameFieldHelper>.instance.CalcArea(Object.FindObjectOfType<Draw2D>().vertices);

@@ -5,11 +5,6 @@ using Object = UnityEngine.Object;
 
 public class LevelTests
 {
-    static GameObject[] Stars()
-    {
-        return Object.FindObjectsOfType<CircleCollider2D>().Where(c => c.CompareTag("Star")).Select(c => c.gameObject).ToArray();
-    }
-
     static Draw2D Field()
     {
         return Object.FindObjectOfType<Draw2D>();
@@ -21,7 +16,7 @@ public class LevelTests
         Game.PlayLevel(14);
         Assert.Equal(40, Game.FieldArea());
         Assert.Equal(4, Field().vertices.Count);
-        Assert.Equal(3, Stars().Length);
+        Assert.Equal(3, Game.Stars().Length);
         var ball = Object.FindObjectsOfType<Ball>().Single();
         Assert.Equal((150 + 14 * 20) * Time.fixedDeltaTime, ball.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
         Assert.Equal("82%", Game.Text("Progress"));
@@ -41,7 +36,7 @@ public class LevelTests
     {
         Game.PlayLevel(1);
         var ball = Game.PlaceBalls(-1.8f, -3f).Single();
-        var stars = Stars();
+        var stars = Game.Stars();
         stars[0].transform.position = new Vector3(1.5f, 2.5f);
         stars[1].transform.position = new Vector3(-1.5f, 1f);
         stars[2].transform.position = new Vector3(1.5f, -2f);
@@ -70,7 +65,7 @@ public class LevelTests
     public void SliceKeepsThePieceWithMoreBallsOrTheLarger(int level, float x1, float y1, float x2, float y2, float ax, float ay, float bx, float by, float area, int ballsLeft)
     {
         Game.PlayLevel(level);
-        foreach (var star in Stars()) star.SetActive(false);
+        foreach (var star in Game.Stars()) star.SetActive(false);
         Game.PlaceBalls(ax, ay, bx, by, 2.2f, -3.5f);
         Game.Slice(0.5f, 1f, x1, y1, x2, y2);
         Game.Run("wait 1");
