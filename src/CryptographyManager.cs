@@ -89,9 +89,8 @@ public class CryptographyManager {
             using (System.IO.MemoryStream msEncrypt = new System.IO.MemoryStream()) {
                 using (ICryptoTransform encryptor = aesAlg.CreateEncryptor()) {
                     using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write)) {
-                        // ASCII turns characters above 127 into '?', so such text does not
-                        // round-trip.
-                        var bytes = Encoding.ASCII.GetBytes(plainText);
+                        // UTF-8, so text beyond ASCII round-trips; ASCII text gives the same bytes.
+                        var bytes = Encoding.UTF8.GetBytes(plainText);
                         csEncrypt.Write(bytes,0, bytes.Length);
                         // Writes the final padded block; without it the last partial block would
                         // be missing.
@@ -133,7 +132,7 @@ public class CryptographyManager {
                             // checks; the exception passes to the caller.
                             csDecrypt.FlushFinalBlock();
                             var bytes = msEncrypt.ToArray();
-                            plaintext = Encoding.ASCII.GetString(bytes, 0, bytes.Length);
+                            plaintext = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
                         } finally {
                             msEncrypt.Close();
                             csDecrypt.Close();
