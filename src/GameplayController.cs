@@ -18,14 +18,14 @@ public class GameplayController : Singleton<GameplayController>
     public int deathsSinceLastTryAgain;
     public int deathsForTryAgain = 3;
 
-    public event Action<states> onSatateChanged;
+    public event Action<states> onStateChanged;
     public event Action<int> onCoinsChanged;
     public event Action<int> onCoinCollected;
 
     void SetState(states value)
     {
         state = value;
-        if (onSatateChanged != null) onSatateChanged(state);
+        if (onStateChanged != null) onStateChanged(state);
     }
 
     public void CollectStar(int count)

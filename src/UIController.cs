@@ -21,7 +21,7 @@ public class UIController : SingletonMono<UIController>
     private bool isWaitRewarded;
 
 	void Start () {
-        GameplayController.instance.onSatateChanged += OnStateChanded;
+        GameplayController.instance.onStateChanged += OnStateChanged;
         GameplayController.instance.onCoinsChanged += OnStarsChanged;
         GameplayController.instance.onCoinCollected += OnStarsChanged;
         // Refresh once at start; the argument is ignored.
@@ -33,11 +33,11 @@ public class UIController : SingletonMono<UIController>
         _textStars.text = (GameplayController.instance.coins + GameplayController.instance.coinsCollected).ToString();
     }
     void OnDestroy() {
-        GameplayController.instance.onSatateChanged -= OnStateChanded;
+        GameplayController.instance.onStateChanged -= OnStateChanged;
         GameplayController.instance.onCoinsChanged -= OnStarsChanged;
         GameplayController.instance.onCoinCollected -= OnStarsChanged;
     }
-    void OnStateChanded(states state) {
+    void OnStateChanged(states state) {
         switch (state) {
             case states.PLAY:
                 _panelGame.SetActive(true);
