@@ -76,7 +76,7 @@ public static class Program
         Console.WriteLine("buttons: " + string.Join(", ", Scenes.buttons.Where(b => b.Value.isShown()).Select(b => b.Key)));
         if (Scenes.current == "Menu") {
             var shop = Singleton<ShopController>.instance;
-            Console.WriteLine("skins: ball " + shop.GetCurrendItemId(ItemType.BALL) + ", slicer " + shop.GetCurrendItemId(ItemType.SLICER)
+            Console.WriteLine("skins: ball " + shop.GetCurrentItemId(ItemType.BALL) + ", slicer " + shop.GetCurrentItemId(ItemType.SLICER)
                 + "; ads " + (AdNetworksManager.instance.adsDisabled ? "removed" : "on"));
         } else {
             var field = Object.FindObjectOfType<Draw2D>();

@@ -193,7 +193,7 @@ public class DataManager {
     public Slicer[] GetSlicerPrefabsCurrent() {
         // Matches by Contains, not equality, so an id holding the selected id as a substring can
         // match first; no match makes set null.
-        var set = slicers.FirstOrDefault(x => x.id.Contains(Singleton<ShopController>.instance.GetCurrendItemId(ItemType.SLICER)));
+        var set = slicers.FirstOrDefault(x => x.id.Contains(Singleton<ShopController>.instance.GetCurrentItemId(ItemType.SLICER)));
         return set.prefabs;
     }
     public SlicerSet[] slicers {
@@ -208,7 +208,7 @@ public class DataManager {
 
     BallSet[] _balls;
     public GameObject GetBallsPrefabsCurrent() {
-        var set = balls.FirstOrDefault(x => x.id.Contains(Singleton<ShopController>.instance.GetCurrendItemId(ItemType.BALL)));
+        var set = balls.FirstOrDefault(x => x.id.Contains(Singleton<ShopController>.instance.GetCurrentItemId(ItemType.BALL)));
         return set.prefab;
     }
     public BallSet[] balls {

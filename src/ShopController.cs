@@ -15,7 +15,7 @@ public class ShopController : Singleton<ShopController> {
     private Dictionary<string, bool> _items;
 
 
-    public string GetCurrendItemId(ItemType type) {
+    public string GetCurrentItemId(ItemType type) {
         
         // A missing or empty saved choice falls back to the default skin id.
         var s = DataManager.instance.Load<string>(KEY_CURRENT+"_"+type.ToString());

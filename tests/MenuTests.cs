@@ -8,7 +8,7 @@ public class MenuTests
 {
     static string Selected(ItemType type)
     {
-        return Singleton<ShopController>.instance.GetCurrendItemId(type);
+        return Singleton<ShopController>.instance.GetCurrentItemId(type);
     }
 
     [Fact]
