@@ -50,7 +50,7 @@ public class CryptographyManager {
     }
 
 
-    public string GetSolt() {
+    public string GetSalt() {
         return _passwSalt;
     }
 
@@ -72,7 +72,7 @@ public class CryptographyManager {
     }
 
     public string EncryptString(string plainText, string password) {
-        SHA256 sha256 = System.Security.Cryptography.SHA256.Create();
+        SHA256 sha256 = SHA256.Create();
         // SHA-256 of the password gives the 32-byte key AES-256 needs, whatever the password
         // length.
         byte[] key = sha256.ComputeHash(Encoding.ASCII.GetBytes(password));
@@ -110,7 +110,7 @@ public class CryptographyManager {
     /// Must mirror EncryptString: same key derivation, CBC mode and zero IV.
     /// </summary>
     public string DecryptString(string cipherText, string password) {
-        SHA256 sha256 = System.Security.Cryptography.SHA256.Create();
+        SHA256 sha256 = SHA256.Create();
         byte[] key = sha256.ComputeHash(Encoding.ASCII.GetBytes(password));
         byte[] iv = new byte[16];
         string plaintext;
@@ -121,9 +121,9 @@ public class CryptographyManager {
             aesAlg.IV = iv;
 
 
-            using (System.IO.MemoryStream msEncrypt = new System.IO.MemoryStream()) {
+            using (System.IO.MemoryStream msDecrypt = new System.IO.MemoryStream()) {
                 using (ICryptoTransform decryptor = aesAlg.CreateDecryptor()) {
-                    using (CryptoStream csDecrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Write)) {
+                    using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Write)) {
                         plaintext = string.Empty;
                         try {
                             byte[] encrypted = Convert.FromBase64String(cipherText);
@@ -131,10 +131,10 @@ public class CryptographyManager {
                             // A wrong password or damaged data usually throws here from padding
                             // checks; the exception passes to the caller.
                             csDecrypt.FlushFinalBlock();
-                            var bytes = msEncrypt.ToArray();
+                            var bytes = msDecrypt.ToArray();
                             plaintext = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
                         } finally {
-                            msEncrypt.Close();
+                            msDecrypt.Close();
                             csDecrypt.Close();
                         }
                         
@@ -147,10 +147,8 @@ public class CryptographyManager {
     }
 
     public string ToBase64(string str) {
-        string v2 = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(str));
         // Base64 can contain '/', which would be a path separator in a file name, so it is
         // replaced with '-'.
-        string v3 = v2.Replace('/', '-');
-        return v3;
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(str)).Replace('/', '-');
     }
 }

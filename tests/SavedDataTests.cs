@@ -32,7 +32,7 @@ public class SavedDataTests
 
         Assert.Matches("^[A-Za-z0-9]{8}$", crypto.GeneratePassword());
         Assert.NotEqual(crypto.GeneratePassword(), crypto.GeneratePassword());
-        Assert.Equal("5alt", crypto.GetSolt());
+        Assert.Equal("5alt", crypto.GetSalt());
 
         string secret = crypto.EncryptString("a longer text than one block", "password");
         Assert.Equal("a longer text than one block", crypto.DecryptString(secret, "password"));
