@@ -40,7 +40,7 @@ public class DataManager {
         // Every file name is Base64-encoded here and again in WriteFile/ReadTextFile, so both
         // sides must apply the same two steps.
         filename = CryptographyManager.instance.ToBase64(filename);
-        string json = Serealize(data);
+        string json = Serialize(data);
 
         WriteFile(json, filename);
     }
@@ -51,10 +51,9 @@ public class DataManager {
         string json;
         // T must match the array or list element type, or the cast throws.
         if (data.GetType().IsArray) {
-            var type = data.GetType();
-            json = SerealizeArray<T>((T[])data);
+            json = SerializeArray<T>((T[])data);
         } else if (IsList(data)) {
-            json = SerealizeList<T>((List<T>)data);
+            json = SerializeList<T>((List<T>)data);
         } else {
             // Anything else is saved as a plain JsonUtility object, without a wrapper.
             json = JsonUtility.ToJson(data);
@@ -71,8 +70,7 @@ public class DataManager {
             return default(T);
         }
 
-        T data = Deserealize<T>(json);
-        return data;
+        return Deserialize<T>(json);
     }
 
     public T[] LoadArray<T>(string filename) {
@@ -82,9 +80,7 @@ public class DataManager {
             // A missing file gives an empty array, never null.
             return new T[0];
         }
-        T[] data = DeserealizeArray<T>(json);
-        
-        return data;
+        return DeserializeArray<T>(json);
     }
 
     public List<T> LoadList<T>(string filename) {
@@ -94,8 +90,7 @@ public class DataManager {
             return new List<T>();
         }
 
-        List<T> data = DeserealizeList<T>(json);
-        return data;
+        return DeserializeList<T>(json);
     }
 
     string ReadTextFile(string filename) {
@@ -128,28 +123,28 @@ public class DataManager {
         File.WriteAllText(path, text);
     }
 
-    List<T> DeserealizeList<T>(string json) {
-        return DeserealizeArray<T>(json).ToList();
+    List<T> DeserializeList<T>(string json) {
+        return DeserializeArray<T>(json).ToList();
     }
-    string SerealizeList<T>(List<T> list) {
-        return SerealizeArray(list.ToArray());
+    string SerializeList<T>(List<T> list) {
+        return SerializeArray(list.ToArray());
     }
 
-    T[] DeserealizeArray<T>(string json) {
+    T[] DeserializeArray<T>(string json) {
         Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(json);
         // Content without an "array" field can leave this null.
         return wrapper.array;
     }
-    string SerealizeArray<T>(T[] array) {
+    string SerializeArray<T>(T[] array) {
         return JsonUtility.ToJson(new Wrapper<T> { array = array });
     }
 
-    T Deserealize<T>(string value) {
+    T Deserialize<T>(string value) {
         WrapperPrimitive<T> wrapper = JsonUtility.FromJson<WrapperPrimitive<T>>(value);
         return wrapper.value;
     }
 
-    string Serealize<T>(T value) {
+    string Serialize<T>(T value) {
         return JsonUtility.ToJson(new WrapperPrimitive<T> { value = value });
     }
 
