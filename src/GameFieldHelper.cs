@@ -33,7 +33,7 @@ public class GameFieldHelper : Singleton<GameFieldHelper> {
     /// Builds the polygon cut off by two cut points p1 on edge i1 and p2 on edge i2, joined through
     /// the emitter, then walks the field vertices between them.
     /// </summary>
-    public List<Vector3> _GetVerts(List<Vector3> gameField, int i1, Vector3 p1, int i2, Vector3 p2, Vector3 emitter, bool isOutterSpace) {
+    public List<Vector3> _GetVerts(List<Vector3> gameField, int i1, Vector3 p1, int i2, Vector3 p2, Vector3 emitter, bool isOuterSpace) {
 
         float angle = Vector2.SignedAngle(p1 - emitter, p2 - emitter);
         // Points opposite each other give no turn direction, so order by edge index instead.
@@ -58,11 +58,8 @@ public class GameFieldHelper : Singleton<GameFieldHelper> {
         }
 
         List<Vector3> res = new List<Vector3>();
-        Debug.Log("isOut: " + isOutterSpace+" angle:  "+angle+" gf "+ gameField.Count+" "+ i1+ " "+ i2);
-        bool reverseDirection = false;
-        if (isOutterSpace) {
-            reverseDirection = !reverseDirection;
-        }
+        Debug.Log("isOut: " + isOuterSpace+" angle:  "+angle+" gf "+ gameField.Count+" "+ i1+ " "+ i2);
+        bool reverseDirection = isOuterSpace;
 
         int i = i1 + 1; int end = i2 + 1;
         if (reverseDirection) {
