@@ -62,7 +62,7 @@ public class LevelController : SingletonMono<LevelController>
     private Slicer _pickedSlicer;
     private float _areaTargetPercent = 0.7f;
 
-    private List<GameObject> _startsOnEdge;
+    private List<GameObject> _starsOnEdge;
 
     #region Balls
     [SerializeField]
@@ -82,7 +82,7 @@ public class LevelController : SingletonMono<LevelController>
 
     #region Overlap
     private List<GameObject> _overlappedInner = new List<GameObject>();
-    private List<GameObject> _overlappedOutter = new List<GameObject>();
+    private List<GameObject> _overlappedOuter = new List<GameObject>();
     [SerializeField]
     private float _starsOffset = 0.5f;
     #endregion
@@ -220,7 +220,7 @@ public class LevelController : SingletonMono<LevelController>
 
     public void HandlePoints(Vector3 p1, Vector3 p2, Vector3 emitter, ref List<GameObject> stars)
     {
-        _startsOnEdge = stars;
+        _starsOnEdge = stars;
         // The points move into field-local space by translation only.
         p1 -= transform.position;
         p2 -= transform.position;
@@ -233,13 +233,11 @@ public class LevelController : SingletonMono<LevelController>
             && gfh.FindLastVertBeforePoint(_gameField.vertices, p2, ref targetVert2))
         {
 
-            Vector2 Newemitter = Vector2.zero;
             List<Vector3> finalShape1 = gfh._GetVerts(_gameField.vertices, targetVert1, p1, targetVert2, p2, emitter, true);
             List<Vector3> finalShape2 = gfh._GetVerts(_gameField.vertices, targetVert1, p1, targetVert2, p2, emitter, false);
-            // area1 is the area of finalShape2 and area2 is the area of finalShape1. Each label
-            // shows the removed piece's share of the full field.
-            float area1 = gfh.CalcArea(finalShape2);
-            float area2 = gfh.CalcArea(finalShape1);
+            // Each label shows the removed piece's share of the full field.
+            float area2 = gfh.CalcArea(finalShape2);
+            float area1 = gfh.CalcArea(finalShape1);
 
             HandleOverlap(p1, p2, emitter, targetVert1, targetVert2);
             int ballsInside = CountObjectsOverlapped("Ball", true);
@@ -251,7 +249,7 @@ public class LevelController : SingletonMono<LevelController>
                 if (ballsInside > ballsOutside)
                 {
                     _gameField.vertices = finalShape1;
-                    ShowAreaSlicedText(finalShape2, area1 / _areaFull);
+                    ShowAreaSlicedText(finalShape2, area2 / _areaFull);
                     CollectStars(false);
                     if (ballsInside > 0)
                         _TurnOffBalls(false);
@@ -259,22 +257,22 @@ public class LevelController : SingletonMono<LevelController>
                 else
                 {
                     _gameField.vertices = finalShape2;
-                    ShowAreaSlicedText(finalShape1, area2 / _areaFull);
+                    ShowAreaSlicedText(finalShape1, area1 / _areaFull);
                     CollectStars(true);
                     if (ballsOutside > 0)
                         _TurnOffBalls(true);
                 }
             }
-            else if (area1 >= area2)
+            else if (area2 >= area1)
             {
                 _gameField.vertices = finalShape2;
-                ShowAreaSlicedText(finalShape1, area2 / _areaFull);
+                ShowAreaSlicedText(finalShape1, area1 / _areaFull);
                 CollectStars(true);
             }
             else
             {
                 _gameField.vertices = finalShape1;
-                ShowAreaSlicedText(finalShape2, area1 / _areaFull);
+                ShowAreaSlicedText(finalShape2, area2 / _areaFull);
                 CollectStars(false);
             }
 
@@ -301,10 +299,9 @@ public class LevelController : SingletonMono<LevelController>
     void _TurnOffBalls(bool isInner)
     {
         List<GameObject> ballsGO = GetObjectsOverlapped("Ball", isInner);
-        List<GameObject> ballsGO1 = GetObjectsOverlapped("Ball", !isInner);
-        foreach (var ginner in ballsGO)
+        foreach (var ball in ballsGO)
         {
-            ginner.SetActive(false);
+            ball.SetActive(false);
         }
     }
 
@@ -385,7 +382,7 @@ public class LevelController : SingletonMono<LevelController>
         }
 
         _overlappedInner.Clear();
-        _overlappedOutter.Clear();
+        _overlappedOuter.Clear();
         Collider2D[] overlappedInner = Physics2D.OverlapAreaAll(va,vb);
         for (int i = 0; i < overlappedInner.Length; i ++)
         {
@@ -393,30 +390,30 @@ public class LevelController : SingletonMono<LevelController>
         }
 
         // The outer side is everything in the whole field that is not already inner.
-        Collider2D[] overlappedOutter = Physics2D.OverlapAreaAll(
+        Collider2D[] overlappedOuter = Physics2D.OverlapAreaAll(
             new Vector2(-sizeX+ transform.position.x, -sizeY + transform.position.y),
             new Vector2(sizeX + transform.position.x, sizeY + transform.position.y));
-        for (int i = 0; i < overlappedOutter.Length; i++)
+        for (int i = 0; i < overlappedOuter.Length; i++)
         {
-            if(!_overlappedInner.Contains(overlappedOutter[i].gameObject))
-                _overlappedOutter.Add(overlappedOutter[i].gameObject);
+            if(!_overlappedInner.Contains(overlappedOuter[i].gameObject))
+                _overlappedOuter.Add(overlappedOuter[i].gameObject);
         }
 
         // Stars reported on the cut edge go into both lists.
-        for (int i = 0; i < _startsOnEdge.Count; i ++)
+        for (int i = 0; i < _starsOnEdge.Count; i ++)
         {
-            if (!_overlappedInner.Contains(_startsOnEdge[i]))
-                _overlappedInner.Add(_startsOnEdge[i]);
-            if (!_overlappedOutter.Contains(_startsOnEdge[i]))
-                _overlappedOutter.Add(_startsOnEdge[i]);
+            if (!_overlappedInner.Contains(_starsOnEdge[i]))
+                _overlappedInner.Add(_starsOnEdge[i]);
+            if (!_overlappedOuter.Contains(_starsOnEdge[i]))
+                _overlappedOuter.Add(_starsOnEdge[i]);
         }
     }
     int CountObjectsOverlapped(string tag, bool isInnerSlice)
     {
         int count = 0;
-        for(int i = 0; i < (isInnerSlice? _overlappedInner.Count: _overlappedOutter.Count); i++)
+        for(int i = 0; i < (isInnerSlice? _overlappedInner.Count: _overlappedOuter.Count); i++)
         {
-            if ((isInnerSlice ? _overlappedInner : _overlappedOutter)[i].CompareTag(tag))
+            if ((isInnerSlice ? _overlappedInner : _overlappedOuter)[i].CompareTag(tag))
                 count++;
         }
 
@@ -425,10 +422,10 @@ public class LevelController : SingletonMono<LevelController>
     List<GameObject> GetObjectsOverlapped(string tag, bool isInnerSlice)
     {
         List<GameObject> ret = new List<GameObject>();
-        for (int i = 0; i < (isInnerSlice ? _overlappedInner.Count : _overlappedOutter.Count); i++)
+        for (int i = 0; i < (isInnerSlice ? _overlappedInner.Count : _overlappedOuter.Count); i++)
         {
-            if ((isInnerSlice ? _overlappedInner : _overlappedOutter)[i].CompareTag(tag))
-                ret.Add((isInnerSlice ? _overlappedInner : _overlappedOutter)[i]);
+            if ((isInnerSlice ? _overlappedInner : _overlappedOuter)[i].CompareTag(tag))
+                ret.Add((isInnerSlice ? _overlappedInner : _overlappedOuter)[i]);
         }
 
         return ret;
