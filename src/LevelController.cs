@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Hellmade.Sound;
-using Oblius.Assets.AllInOneAdnetworks;
 
 /// <summary>
 /// Builds the field, spawns stars and balls, turns each slice into a new field outline and reports

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Hellmade.Sound;
 using Oblius.Assets.AllInOneAdnetworks;
 
 public class PurchasingEvents : MonoBehaviour {

@@ -1,6 +1,5 @@
 // Stand-ins for the outside packages: an ad network (AdNetworksManager; the host sets what its next
-// rewarded video does), a native popup (MNPopup: Show prints it and keeps it as the last one shown),
-// and a sound package that only `using` lines name.
+// rewarded video does) and a native popup (MNPopup: Show prints it and keeps it as the last one shown).
 using System;
 using UnityEngine;
 
@@ -18,9 +17,6 @@ namespace Oblius.Assets.AllInOneAdnetworks
         public void ShowRewardedVideo(Action<bool> onClosed) { onClosed(videoWatchedInFull); }
     }
 }
-
-// The sound package: only `using` lines name it, and a namespace needs a type to be seen.
-namespace Hellmade.Sound { class Unused { } }
 
 public class MNPopup
 {
