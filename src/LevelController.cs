@@ -140,8 +140,8 @@ public class LevelController : SingletonMono<LevelController>
     }
     private float GetEstimatedValue(float min, float max, AnimationCurve curve, int level)
     {
-        float value = min + max * curve.Evaluate((float)level / (float)_levelsEstimated);
-        value += (level / _levelsEstimated) * curve.Evaluate((float)(level % _levelsEstimated) / (float)_levelsEstimated);
+        float value = min + max * curve.Evaluate((float)level / _levelsEstimated);
+        value += (level / _levelsEstimated) * curve.Evaluate((float)(level % _levelsEstimated) / _levelsEstimated);
         return value;
     }
 
