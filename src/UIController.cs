@@ -135,6 +135,6 @@ public class UIController : SingletonMono<UIController>
     }
 
     public void SetTutorial() {
-        _panelTutorial.gameObject.SetActive(true);
+        _panelTutorial.SetActive(true);
     }
 }

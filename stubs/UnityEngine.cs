@@ -64,7 +64,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public bool activeSelf { get; private set; }
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject(string name) : this(name, true) { AddComponent<Transform>(); }
         internal GameObject(string name, bool active)
